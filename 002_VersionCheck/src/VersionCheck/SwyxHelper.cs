@@ -1,0 +1,89 @@
+using System;
+using SWConfigDataClientLib;
+using SWConfigDataClientLib.WSAdminFacade;
+using SWConfigDataClientLib.WSNodeManagement;
+using SWConfigDataClientLib.WSPortManagement;
+using SWConfigDataClientLib.Proxies.Admin;
+
+namespace VersionCheck
+{
+    public class SwyxHelper
+    {
+        SWConfigDataClientLib.LibManager libManager;
+
+        string swyxServer;
+        string swyxUsername;
+        string swyxPassword;
+
+        public SwyxHelper(string swyx_server, string swyx_username, string swyx_pwd)
+        {
+            swyxServer = swyx_server;
+            swyxUsername = swyx_username;
+            swyxPassword = swyx_pwd;
+        }
+
+        public AdminFacade GetAdminFacade()
+        {
+            LibManager lm = GetLibManager();
+            return lm.GetAdminFacade();
+        }
+
+        public LibManager GetLibManager()
+        {
+            // Created only once, on first use; later changes to the server or credentials fields
+            // would not reach it.
+            if (libManager == null)
+            {
+                libManager = new LibManager();
+                libManager.BaseProtocol = SWConfigDataClientLib.SProxyObject.BaseProtocol.HTTP_HTTPS;
+                libManager.WSBaseUrl = swyxServer;
+                // A non-empty user name selects forms authentication. Null or empty selects NTLM
+                // with the Windows identity of the current process.
+                if (!String.IsNullOrEmpty(swyxUsername))
+                {
+                    // FormsAuthentication, Username and Password can be used
+                    libManager.AuthenticationMode = SWConfigDataClientLib.SProxyObject.AuthenticationMode.UseFormsAuthentication;
+                    libManager.Username = swyxUsername;
+                    libManager.Password = swyxPassword;
+                }
+                else // empty string: NTLM using Windows credential of current user
+                {
+                    libManager.AuthenticationMode = SWConfigDataClientLib.SProxyObject.AuthenticationMode.UseNTLM;
+                }
+            }
+            return libManager;
+        }
+
+        public string GetSwyxServer()
+        {
+            return swyxServer;
+        }
+
+        public string GetSwyxUsername()
+        {
+            return swyxUsername;
+        }
+
+        public string GetSwyxPassword()
+        {
+            return swyxPassword;
+        }
+        public static void CheckClientVersion1150(AdminFacade adminFacade)
+        {
+            try
+            {
+                adminFacade.CheckClientVersion();
+            }
+            catch (SWConfigDataSharedLib.Exceptions.SConfigDataException ex)
+            {
+                // A WSLayerVersionMismatch is swallowed, so callers go on against a server whose
+                // web-service layer differs. Any other resource name is rethrown.
+                if (ex.MessageResource.ToString().CompareTo("WSLayerVersionMismatch") != 0)
+                {
+                    // unknown exception, throw it up
+                    throw ex;
+                }
+            }
+        }
+    }
+}
