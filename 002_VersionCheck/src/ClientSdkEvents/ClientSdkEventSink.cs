@@ -1,8 +1,6 @@
 using System;
 using SWConfigDataClientLib;
 using SWConfigDataClientLib.WSAdminFacade;
-using SWConfigDataClientLib.WSNodeManagement;
-using SWConfigDataClientLib.WSPortManagement;
 using SWConfigDataClientLib.Proxies.Admin;
 using CLMGRLib;
 
@@ -26,8 +24,9 @@ namespace ClientSdkEvents
         {
             ConnectedLineManager = lineManager;
             LineManagerMessageDelegateOfForm = lineManagerMessageDelegateOfForm;
-            // Subscribes with the EventHandler field; the shown code never assigns it, so a value
-            // must be set before Connect for notifications to reach clmgr_EventSink.
+            // The delegate is kept in EventHandler, so that Disconnect removes the same instance
+            // that reaches clmgr_EventSink.
+            EventHandler = new CLMGRLib.IClientLineMgrEventsPub_PubOnLineMgrNotificationEventHandler(clmgr_EventSink);
             lineManager.PubOnLineMgrNotification += EventHandler;
         }
 

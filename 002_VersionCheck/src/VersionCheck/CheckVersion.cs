@@ -1,7 +1,5 @@
 using System;
-using SWConfigDataClientLib.Exceptions;
 using SWConfigDataClientLib;
-using SWConfigDataClientLib.WSSecurityFacade;
 using SWConfigDataClientLib.WSAdminFacade;
 using SWConfigDataClientLib.Proxies.Admin;
 using System.Data.SqlTypes;

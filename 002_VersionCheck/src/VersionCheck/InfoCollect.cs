@@ -1,12 +1,7 @@
 using System;
-using SWConfigDataClientLib.Exceptions;
 using SWConfigDataClientLib;
-using SWConfigDataClientLib.WSSecurityFacade;
 using SWConfigDataClientLib.WSAdminFacade;
 using SWConfigDataClientLib.Proxies.Admin;
-using SWConfigDataClientLib.WSCommFacade;
-using SWConfigDataClientLib.WSClientFacade;
-using SWConfigDataClientLib.Proxies.Client;
 
 namespace VersionCheck
 {

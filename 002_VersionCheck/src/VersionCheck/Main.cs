@@ -66,7 +66,7 @@ namespace VersionCheck
             if (!string.IsNullOrEmpty(serverIP) && serverPort != 0)
             {
                 tcpHelper = new TcpHelper();
-                result = tcpHelper.ConnectToAlbeRia(serverIP, serverPort);
+                result = tcpHelper.ConnectToTelrilinPro(serverIP, serverPort);
                 while (result == 0 && quit == false)
                 {
                     result = tcpHelper.ReadData();

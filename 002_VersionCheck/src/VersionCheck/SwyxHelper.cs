@@ -1,8 +1,6 @@
 using System;
 using SWConfigDataClientLib;
 using SWConfigDataClientLib.WSAdminFacade;
-using SWConfigDataClientLib.WSNodeManagement;
-using SWConfigDataClientLib.WSPortManagement;
 using SWConfigDataClientLib.Proxies.Admin;
 
 namespace VersionCheck
@@ -68,6 +66,33 @@ namespace VersionCheck
         {
             return swyxPassword;
         }
+        /// <summary>
+        /// Finds the user named by the "Username" field of data. A missing or empty Username or
+        /// required field sets error_text to "Invalid parameter", a name that no user has to
+        /// "Could not find user: &lt;name&gt;"; both return null.
+        /// </summary>
+        public SWConfigDataClientLib.Proxies.Users.UserEntry FindUser(string data, ref string error_text, params string[] required_fields)
+        {
+            SWConfigDataClientLib.Proxies.Users.UserEntry user_entry = null;
+            string username = TcpHelper.GetDataField(data, "Username");
+            if (string.IsNullOrEmpty(username) || Array.Exists(required_fields, field => string.IsNullOrEmpty(TcpHelper.GetDataField(data, field))))
+            {
+                error_text = "Invalid parameter";
+                return null;
+            }
+            SWConfigDataClientLib.Proxies.Users.UserEnum users_enum = GetLibManager().GetUserEnum();
+            users_enum.ExecuteNameFilter(username, new SWConfigDataClientLib.Data.OrderByList());
+            if (users_enum.PrimaryCollection.CreateSortableFilterCollection().Count > 0)
+            {
+                user_entry = users_enum.PrimaryCollection.CreateSortableFilterCollection()[0];
+            }
+            if (user_entry == null)
+            {
+                error_text = string.Format("Could not find user: {0}", username);
+            }
+            return user_entry;
+        }
+
         public static void CheckClientVersion1150(AdminFacade adminFacade)
         {
             try

@@ -189,6 +189,41 @@ namespace VersionCheck
             return rc;
         }
 
+        // Writes a framed answer: "[Response]", the lines, then error_text, where set, as
+        // "RES_ERROR:ErrorText=...".
+        public int WriteResponse(System.Collections.Generic.List<string> lines, string error_text)
+        {
+            int rc = -1;
+            try
+            {
+                WriteStart();
+                WriteData("[Response]");
+                foreach (string line in lines)
+                {
+                    WriteData(line);
+                }
+                if (!string.IsNullOrEmpty(error_text))
+                {
+                    WriteError(string.Format("ErrorText={0}", error_text));
+                }
+                WriteEnd();
+                rc = 0;
+            }
+            catch (Exception ex)
+            {
+                errorText = ex.Message;
+            }
+            return rc;
+        }
+
+        // Writes a status answer: "Status=SUCCESS" before the lines, or "Status=FAILED" when
+        // error_text is set.
+        public int WriteStatus(string error_text, System.Collections.Generic.List<string> lines)
+        {
+            lines.Insert(0, string.Format("Status={0}", string.IsNullOrEmpty(error_text) ? "SUCCESS" : "FAILED"));
+            return WriteResponse(lines, error_text);
+        }
+
         public int ReadData()
         {
             int lenInBytes;
@@ -266,6 +301,22 @@ namespace VersionCheck
                 }
             }
             return retValue;
+        }
+
+        // Returns the value of the field <code>key</code> in command data of the form
+        // "Key=Value$Key=Value", trimmed, or null if no field has that key.
+        public static string GetDataField(string data, string key)
+        {
+            string value = null;
+            foreach (string field in data.Split('$'))
+            {
+                int index = field.IndexOf('=');
+                if (index >= 0 && field.Substring(0, index).Trim() == key)
+                {
+                    value = field.Substring(index + 1).Trim();
+                }
+            }
+            return value;
         }
     }
 }
