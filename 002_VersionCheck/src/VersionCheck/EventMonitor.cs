@@ -346,7 +346,7 @@ namespace VersionCheck
                     ExecuteLineState(num_index);
                     int msg;
                     msg = (int)e.Msg;
-                    Console.WriteLine("Event: {0}, Line: {1}", "PubCLMgrNameKeyStateChangedMessage", msg.ToString(), num_index.ToString());
+                    Console.WriteLine("Event: {0}, Msg: {1}, Line: {2}", "PubCLMgrNameKeyStateChangedMessage", msg.ToString(), num_index.ToString());
                     break;
                 default:
                     int param;
