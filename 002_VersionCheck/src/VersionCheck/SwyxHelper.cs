@@ -82,9 +82,10 @@ namespace VersionCheck
             }
             SWConfigDataClientLib.Proxies.Users.UserEnum users_enum = GetLibManager().GetUserEnum();
             users_enum.ExecuteNameFilter(username, new SWConfigDataClientLib.Data.OrderByList());
-            if (users_enum.PrimaryCollection.CreateSortableFilterCollection().Count > 0)
+            System.Collections.Generic.List<SWConfigDataClientLib.Proxies.Users.UserEntry> users = users_enum.PrimaryCollection.CreateSortableFilterCollection();
+            if (users.Count > 0)
             {
-                user_entry = users_enum.PrimaryCollection.CreateSortableFilterCollection()[0];
+                user_entry = users[0];
             }
             if (user_entry == null)
             {
