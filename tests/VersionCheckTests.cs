@@ -141,6 +141,28 @@ namespace IpPbx.Tests
         }
 
         [Fact]
+        public void EventMonitorStartsAfterAFailedTry()
+        {
+            foreach (bool server_lost in new[] { false, true })
+            {
+                string copy = Session.CopyOfSample();
+                using Session session = new Session(copy);
+                if (server_lost)
+                {
+                    // The first try fails on the dropped server and is retried on the new one.
+                    session.Data("CMD_GETVERSION");
+                    File.Delete(copy);
+                    session.Send("CMD_CONNECT:swyxserverip=" + Session.CopyOfSample() + "\r\n");
+                }
+                else
+                {
+                    Assert.Equal("RES_ERROR:ErrorType=System.Runtime.InteropServices.COMException", session.Ask("CMD_STARTEVENTMONITOR:Username=Ben Roth$Password=anna$Extensions=999")[3]);
+                }
+                Assert.Equal(Success, session.Data("CMD_STARTEVENTMONITOR:Username=Ben Roth$Password=ben$Extensions=999"));
+            }
+        }
+
+        [Fact]
         public void UserCommandsRefuseMissingFieldsAndUnknownUsers()
         {
             using Session session = new Session(Session.SampleServer);
@@ -176,6 +198,7 @@ namespace IpPbx.Tests
                 if (server == copy)
                 {
                     session.Data("CMD_GETVERSION");
+                    Assert.Equal(Success, session.Data("CMD_STARTEVENTMONITOR:Username=Lobby$Password=lobby$Extensions=999"));
                     File.Delete(copy);
                 }
                 List<string> answer = session.Ask("CMD_GETTRUNKS");

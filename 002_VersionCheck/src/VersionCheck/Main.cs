@@ -258,12 +258,20 @@ namespace VersionCheck
                 }
             }
             // The monitor is ended on exit so that the line manager user is released; its response
-            // write may fail if the connection is already gone.
+            // write may fail if the connection is already gone, and it throws if the PBX is gone
+            // or its helper was dropped after an error.
             Thread.Sleep(100);
             EventMonitor localEventMonitor = eventMonitor;
             if (localEventMonitor != null)
             {
-                localEventMonitor.EndEventMonitor(swyxHelper, tcpHelper, data);
+                try
+                {
+                    localEventMonitor.EndEventMonitor(swyxHelper, tcpHelper, data);
+                }
+                catch (Exception exc)
+                {
+                    exc.ToString();
+                }
             }
 
             eventMonitor = null;
@@ -464,8 +472,8 @@ namespace VersionCheck
             if (eventMonitor == null)
             {
                 localEventMonitor = new EventMonitor(NotifyHelperObj);
-                eventMonitor = localEventMonitor;
                 localEventMonitor.StartEventMonitor(swyxHelper, tcpHelper, data);
+                eventMonitor = localEventMonitor;
             }
             return 0;
         }
