@@ -1,4 +1,4 @@
-namespace c
+namespace CrtImplementationDetails
 {
 using System;
 using System.Runtime.Serialization;
@@ -6,8 +6,8 @@ using System.Runtime.Serialization;
 
 
 /// <summary>
-/// Its name hides System.Exception inside namespace c, so code there must write System.Exception to
-/// reach the base type.
+/// Its name hides System.Exception inside namespace CrtImplementationDetails, so code there must
+/// write System.Exception to reach the base type.
 /// </summary>
 [Serializable]
 internal class Exception: System.Exception

@@ -1,5 +1,5 @@
 using IpPbxBLOB;
-namespace c
+namespace CrtImplementationDetails
 {
 using System;
 using System.Data;
