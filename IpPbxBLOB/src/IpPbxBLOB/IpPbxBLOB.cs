@@ -25,19 +25,19 @@ public class Helper: IDisposable
 
 	public unsafe Helper()
 	{
-		SClPrivateUserAttributes* pSample;
+		SClPrivateUserAttributes* pBlob;
 		// The native allocation is 888 bytes; the same size is used in UserSettings, so both must
 		// change together if the block layout changes.
-		pSample = (SClPrivateUserAttributes*) Module1.@new((uint) 888);
+		pBlob = (SClPrivateUserAttributes*) SettingsBlock.Allocate((uint) 888);
 		{
 			bool constructed = default(bool);
-			// The constructed flag makes the finally block free pSample only when Module1.vl
-			// throws; on success the pointer belongs to m_PhoneSettingsBlob.
+			// The constructed flag makes the finally block free pBlob only when
+			// SettingsBlock.Construct throws; on success the pointer belongs to m_PhoneSettingsBlob.
 			try
 			{
-				if ((IntPtr) pSample != IntPtr.Zero)
+				if ((IntPtr) pBlob != IntPtr.Zero)
 				{
-					m_PhoneSettingsBlob = Module1.vl(pSample);
+					m_PhoneSettingsBlob = SettingsBlock.Construct(pBlob);
 					constructed = true;
 				}
 				else
@@ -52,7 +52,7 @@ public class Helper: IDisposable
 			{
 				if (!constructed)
 				{
-					Module1.delete((void*) pSample);
+					SettingsBlock.Free((void*) pBlob);
 				}
 			}
 		}
@@ -63,14 +63,14 @@ public class Helper: IDisposable
 
 	private unsafe void ReleasePhoneSettingsBlob()
 	{
-		SClPrivateUserAttributes* pSample;
-		// Module1.vn runs on the block before delete frees its memory; the pointer is then nulled,
-		// so a second release does nothing.
-		pSample = this.m_PhoneSettingsBlob;
-		if ((IntPtr) pSample != IntPtr.Zero)
+		SClPrivateUserAttributes* pBlob;
+		// SettingsBlock.Destroy runs on the block before SettingsBlock.Free frees its memory; the
+		// pointer is then nulled, so a second release does nothing.
+		pBlob = this.m_PhoneSettingsBlob;
+		if ((IntPtr) pBlob != IntPtr.Zero)
 		{
-			Module1.vn(pSample);
-			Module1.delete((void*) pSample);
+			SettingsBlock.Destroy(pBlob);
+			SettingsBlock.Free((void*) pBlob);
 		}
 		this.m_PhoneSettingsBlob = (SClPrivateUserAttributes*)IntPtr.Zero;
 		GC.KeepAlive(this);
@@ -311,7 +311,7 @@ public partial class UserSettings: IDisposable
 	/// </summary>
 	public unsafe UserSettings()
 	{
-		SClPrivateUserAttributes* pSample;
+		SClPrivateUserAttributes* pBlob;
 		m_HotkeySettings = new HotKeyStruct[0];
 		m_LineKeySettings = new CLineKeySetting[0];
 		m_NameKeySettings = new CNameKeySetting[0];
@@ -330,14 +330,14 @@ public partial class UserSettings: IDisposable
 		m_szRingingSoundInternal = "";
 		m_szRingingSoundExternal = "";
 		// The allocation is 888 bytes, the same size as in Helper.
-		pSample = (SClPrivateUserAttributes*) Module1.@new((uint) 888);
+		pBlob = (SClPrivateUserAttributes*) SettingsBlock.Allocate((uint) 888);
 		{
 			bool constructed = default(bool);
 			try
 			{
-				if ((IntPtr) pSample != IntPtr.Zero)
+				if ((IntPtr) pBlob != IntPtr.Zero)
 				{
-					m_Blob = Module1.vl(pSample);
+					m_Blob = SettingsBlock.Construct(pBlob);
 					constructed = true;
 				}
 				else
@@ -348,11 +348,11 @@ public partial class UserSettings: IDisposable
 			}
 			finally
 			{
-				// pSample is freed only if Module1.vl threw; once constructed is true, the block
-				// belongs to m_Blob.
+				// pBlob is freed only if SettingsBlock.Construct threw; once constructed is true, the
+				// block belongs to m_Blob.
 				if (!constructed)
 				{
-					Module1.delete((void*) pSample);
+					SettingsBlock.Free((void*) pBlob);
 				}
 			}
 		}
@@ -470,12 +470,12 @@ public partial class UserSettings: IDisposable
 
 	private unsafe void ReleaseBlob()
 	{
-		SClPrivateUserAttributes* pSample;
-		pSample = this.m_Blob;
-		if ((IntPtr) pSample != IntPtr.Zero)
+		SClPrivateUserAttributes* pBlob;
+		pBlob = this.m_Blob;
+		if ((IntPtr) pBlob != IntPtr.Zero)
 		{
-			Module1.vn(pSample);
-			Module1.delete((void*) pSample);
+			SettingsBlock.Destroy(pBlob);
+			SettingsBlock.Free((void*) pBlob);
 		}
 		this.m_Blob = (SClPrivateUserAttributes*)IntPtr.Zero;
 		GC.KeepAlive(this);
@@ -797,7 +797,7 @@ public partial class UserSettings: IDisposable
 	{
 		SaveSettings();
 		int size;
-		size = (int) Module1.vp(this.m_Blob);
+		size = (int) SettingsBlock.GetBlobSize(this.m_Blob);
 		GC.KeepAlive(this);
 		return size;
 	}

@@ -8,15 +8,15 @@ using System.Runtime.InteropServices;
 /// Native helpers for the settings block: allocation, construction and destruction in place, and
 /// the size of the BLOB that a block stands for.
 /// </summary>
-internal static unsafe class Module1
+internal static unsafe class SettingsBlock
 {
 
-	public static void* @new(uint size)
+	public static void* Allocate(uint size)
 	{
 		return (void*) Marshal.AllocHGlobal((int) size);
 	}
 
-	public static void delete(void* p)
+	public static void Free(void* p)
 	{
 		Marshal.FreeHGlobal((IntPtr) p);
 	}
@@ -25,7 +25,7 @@ internal static unsafe class Module1
 	/// Constructs a default block in place: every count and flag 0, every string an owned empty
 	/// string, so that LoadSettings never reads a null string.
 	/// </summary>
-	public static SClPrivateUserAttributes* vl(SClPrivateUserAttributes* p)
+	public static SClPrivateUserAttributes* Construct(SClPrivateUserAttributes* p)
 	{
 		*p = default(SClPrivateUserAttributes);
 		foreach (char** s in Strings(p))
@@ -38,7 +38,7 @@ internal static unsafe class Module1
 	/// <summary>
 	/// Destroys the block in place: frees the strings it owns; the caller frees the block itself.
 	/// </summary>
-	public static void vn(SClPrivateUserAttributes* p)
+	public static void Destroy(SClPrivateUserAttributes* p)
 	{
 		foreach (char** s in Strings(p))
 		{
@@ -50,7 +50,7 @@ internal static unsafe class Module1
 	/// <summary>
 	/// The size in bytes of the BLOB: the fixed part plus each string's UTF-16 bytes and terminator.
 	/// </summary>
-	public static uint vp(SClPrivateUserAttributes* p)
+	public static uint GetBlobSize(SClPrivateUserAttributes* p)
 	{
 		uint size = (uint) sizeof(SClPrivateUserAttributes);
 		foreach (char** s in Strings(p))
