@@ -28,14 +28,14 @@ public class Helper: IDisposable
 		SClPrivateUserAttributes* pBlob;
 		// The native allocation is 888 bytes; the same size is used in UserSettings, so both must
 		// change together if the block layout changes.
-		pBlob = (SClPrivateUserAttributes*) SettingsBlock.Allocate((uint) 888);
+		pBlob = (SClPrivateUserAttributes*) SettingsBlock.Allocate(888);
 		{
 			bool constructed = default(bool);
 			// The constructed flag makes the finally block free pBlob only when
 			// SettingsBlock.Construct throws; on success the pointer belongs to m_PhoneSettingsBlob.
 			try
 			{
-				if ((IntPtr) pBlob != IntPtr.Zero)
+				if (pBlob != null)
 				{
 					m_PhoneSettingsBlob = SettingsBlock.Construct(pBlob);
 					constructed = true;
@@ -44,7 +44,7 @@ public class Helper: IDisposable
 				{
 					// A failed allocation leaves a null block rather than throwing, so every later
 					// use must allow for a null pointer.
-					m_PhoneSettingsBlob = (SClPrivateUserAttributes*)IntPtr.Zero;
+					m_PhoneSettingsBlob = null;
 					constructed = true;
 				}
 			}
@@ -52,7 +52,7 @@ public class Helper: IDisposable
 			{
 				if (!constructed)
 				{
-					SettingsBlock.Free((void*) pBlob);
+					SettingsBlock.Free(pBlob);
 				}
 			}
 		}
@@ -67,12 +67,12 @@ public class Helper: IDisposable
 		// SettingsBlock.Destroy runs on the block before SettingsBlock.Free frees its memory; the
 		// pointer is then nulled, so a second release does nothing.
 		pBlob = this.m_PhoneSettingsBlob;
-		if ((IntPtr) pBlob != IntPtr.Zero)
+		if (pBlob != null)
 		{
 			SettingsBlock.Destroy(pBlob);
-			SettingsBlock.Free((void*) pBlob);
+			SettingsBlock.Free(pBlob);
 		}
-		this.m_PhoneSettingsBlob = (SClPrivateUserAttributes*)IntPtr.Zero;
+		this.m_PhoneSettingsBlob = null;
 		GC.KeepAlive(this);
 	}
 
@@ -330,19 +330,19 @@ public partial class UserSettings: IDisposable
 		m_szRingingSoundInternal = "";
 		m_szRingingSoundExternal = "";
 		// The allocation is 888 bytes, the same size as in Helper.
-		pBlob = (SClPrivateUserAttributes*) SettingsBlock.Allocate((uint) 888);
+		pBlob = (SClPrivateUserAttributes*) SettingsBlock.Allocate(888);
 		{
 			bool constructed = default(bool);
 			try
 			{
-				if ((IntPtr) pBlob != IntPtr.Zero)
+				if (pBlob != null)
 				{
 					m_Blob = SettingsBlock.Construct(pBlob);
 					constructed = true;
 				}
 				else
 				{
-					m_Blob = (SClPrivateUserAttributes*)IntPtr.Zero;
+					m_Blob = null;
 					constructed = true;
 				}
 			}
@@ -352,7 +352,7 @@ public partial class UserSettings: IDisposable
 				// block belongs to m_Blob.
 				if (!constructed)
 				{
-					SettingsBlock.Free((void*) pBlob);
+					SettingsBlock.Free(pBlob);
 				}
 			}
 		}
@@ -472,12 +472,12 @@ public partial class UserSettings: IDisposable
 	{
 		SClPrivateUserAttributes* pBlob;
 		pBlob = this.m_Blob;
-		if ((IntPtr) pBlob != IntPtr.Zero)
+		if (pBlob != null)
 		{
 			SettingsBlock.Destroy(pBlob);
-			SettingsBlock.Free((void*) pBlob);
+			SettingsBlock.Free(pBlob);
 		}
-		this.m_Blob = (SClPrivateUserAttributes*)IntPtr.Zero;
+		this.m_Blob = null;
 		GC.KeepAlive(this);
 	}
 
@@ -489,7 +489,7 @@ public partial class UserSettings: IDisposable
 	{
 		if (s == null)
 		{
-			throw (Exception) new System.Exception("You need to pass a non-null __wchar_t*");
+			throw new System.Exception("You need to pass a non-null __wchar_t*");
 		}
 		return new string(s);
 	}
@@ -513,8 +513,7 @@ public partial class UserSettings: IDisposable
 			{
 				do
 				{
-					CLineKeySetting setting = new CLineKeySetting();
-					this.m_LineKeySettings[i] = setting;
+					this.m_LineKeySettings[i] = new CLineKeySetting();
 					i = i + 1;
 				}
 				while (i < LineKeyNumber);
@@ -530,7 +529,6 @@ public partial class UserSettings: IDisposable
 	{
 		int i;
 		int result;
-		CUrlSetting setting;
 
 		result = -1;
 		if (UrlKeyNumber >= 0)
@@ -541,8 +539,7 @@ public partial class UserSettings: IDisposable
 			{
 				do
 				{
-					setting = new CUrlSetting();
-					this.m_UrlKeySettings[i] = setting;
+					this.m_UrlKeySettings[i] = new CUrlSetting();
 					i = i + 1;
 				}
 				while (i < UrlKeyNumber);
@@ -572,8 +569,7 @@ public partial class UserSettings: IDisposable
 			{
 				do
 				{
-					HotKeyStruct hotkey = new HotKeyStruct();
-					this.m_HotkeySettings[i] = hotkey;
+					this.m_HotkeySettings[i] = new HotKeyStruct();
 					i = i + 1;
 				}
 				while (i < HotkeyNumber);
@@ -593,7 +589,6 @@ public partial class UserSettings: IDisposable
 	private int SetNameKeyNumber(int NameKeyNumber)
 	{
 		int i;
-		CNameKeySetting setting;
 
 		if (NameKeyNumber >= 0)
 		{
@@ -603,8 +598,7 @@ public partial class UserSettings: IDisposable
 			{
 				do
 				{
-					setting = new CNameKeySetting();
-					this.m_NameKeySettings[i] = setting;
+					this.m_NameKeySettings[i] = new CNameKeySetting();
 					i = i + 1;
 				}
 				while (i < NameKeyNumber);
@@ -629,8 +623,7 @@ public partial class UserSettings: IDisposable
 			{
 				do
 				{
-					CPhoneSettings settings = new CPhoneSettings();
-					this.m_PhoneSettings[i] = settings;
+					this.m_PhoneSettings[i] = new CPhoneSettings();
 					i = i + 1;
 				}
 				while (i < PhoneSettingsNumber);
@@ -649,7 +642,6 @@ public partial class UserSettings: IDisposable
 	{
 		int i;
 		int result;
-		CHistoryEntry entry;
 
 		result = -1;
 		if (nRedirectionHistoryNumber >= 0)
@@ -660,8 +652,7 @@ public partial class UserSettings: IDisposable
 			{
 				do
 				{
-					entry = new CHistoryEntry();
-					this.m_RedirectionHistoryArray[i] = entry;
+					this.m_RedirectionHistoryArray[i] = new CHistoryEntry();
 					i = i + 1;
 				}
 				while (i < nRedirectionHistoryNumber);
@@ -677,7 +668,6 @@ public partial class UserSettings: IDisposable
 	{
 		int i;
 		int result;
-		CRingingSoundSetting setting;
 
 		result = -1;
 		if (nRingingSoundSettingsNumber >= 0)
@@ -688,8 +678,7 @@ public partial class UserSettings: IDisposable
 			{
 				do
 				{
-					setting = new CRingingSoundSetting();
-					this.m_RingingSoundArray[i] = setting;
+					this.m_RingingSoundArray[i] = new CRingingSoundSetting();
 					i = i + 1;
 				}
 				while (i < nRingingSoundSettingsNumber);
@@ -705,7 +694,6 @@ public partial class UserSettings: IDisposable
 	{
 		int i;
 		int result;
-		CSpecialRelation relation;
 
 		result = -1;
 		if (nSpecialRelationNumber >= 0)
@@ -716,8 +704,7 @@ public partial class UserSettings: IDisposable
 			{
 				do
 				{
-					relation = new CSpecialRelation();
-					this.m_SpecialRelation[i] = relation;
+					this.m_SpecialRelation[i] = new CSpecialRelation();
 					i = i + 1;
 				}
 				while (i < nSpecialRelationNumber);
@@ -733,7 +720,6 @@ public partial class UserSettings: IDisposable
 	{
 		int i;
 		int result;
-		CTab tab;
 
 		result = -1;
 		if (numberOfTabs >= 0)
@@ -744,8 +730,7 @@ public partial class UserSettings: IDisposable
 			{
 				do
 				{
-					tab = new CTab();
-					this.m_Tabs[i] = tab;
+					this.m_Tabs[i] = new CTab();
 					i = i + 1;
 				}
 				while (i < numberOfTabs);
@@ -765,7 +750,6 @@ public partial class UserSettings: IDisposable
 	{
 		int i;
 		int result;
-		CCallbackOnBusyItem item;
 
 		result = -1;
 		if (numberOfCallbacks >= 0)
@@ -776,8 +760,7 @@ public partial class UserSettings: IDisposable
 			{
 				do
 				{
-					item = new CCallbackOnBusyItem();
-					this.m_CallbackOnBusyItems[i] = item;
+					this.m_CallbackOnBusyItems[i] = new CCallbackOnBusyItem();
 					i = i + 1;
 				}
 				while (i < numberOfCallbacks);

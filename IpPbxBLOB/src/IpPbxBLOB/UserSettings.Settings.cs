@@ -14,7 +14,7 @@ public partial class UserSettings
 	{
 		SClPrivateUserAttributes* pBlob;
 		pBlob = this.m_Blob;
-		if ((IntPtr) pBlob == IntPtr.Zero)
+		if (pBlob == null)
 		{
 			return;
 		}
@@ -106,7 +106,7 @@ public partial class UserSettings
 	{
 		SClPrivateUserAttributes* pBlob;
 		pBlob = this.m_Blob;
-		if ((IntPtr) pBlob == IntPtr.Zero)
+		if (pBlob == null)
 		{
 			return;
 		}
