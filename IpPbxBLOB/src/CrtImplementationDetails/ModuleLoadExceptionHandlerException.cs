@@ -28,12 +28,7 @@ internal class ModuleLoadExceptionHandlerException: ModuleLoadException
 	/// </summary>
 	protected ModuleLoadExceptionHandlerException(SerializationInfo info, StreamingContext context): base(info, context)
 	{
-		string s;
-		System.Type t;
-
-		t = typeof(System.Exception);
-		s = "NestedException";
-		this.NestedException = (System.Exception) info.GetValue(s, t);
+		this.NestedException = (System.Exception) info.GetValue("NestedException", typeof(System.Exception));
 	}
 
 	public ModuleLoadExceptionHandlerException(string message, System.Exception innerException, System.Exception nestedException): base(message, innerException)
@@ -79,7 +74,7 @@ internal class ModuleLoadExceptionHandlerException: ModuleLoadException
 			s = "";
 		}
 		// The array has four slots, one for each placeholder {0} to {3} in formatString.
-		arr = new object[3 + 1];
+		arr = new object[4];
 		arr[0] = GetType();
 		if (Message != null)
 		{
@@ -115,13 +110,8 @@ internal class ModuleLoadExceptionHandlerException: ModuleLoadException
 	[SecurityCritical]
 	public override void GetObjectData(SerializationInfo info, StreamingContext context)
 	{
-		System.Exception e;
-		System.Type t;
-
 		base.GetObjectData(info, context);
-		t = typeof(System.Exception);
-		e = NestedException;
-		info.AddValue("NestedException", e, t);
+		info.AddValue("NestedException", NestedException, typeof(System.Exception));
 	}
 }
 

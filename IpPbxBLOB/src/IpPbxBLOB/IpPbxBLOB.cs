@@ -816,7 +816,7 @@ using System;
 [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
 internal class CppInlineNamespaceAttribute: Attribute
 {
-public CppInlineNamespaceAttribute(string A_0): base()
+public CppInlineNamespaceAttribute(string name): base()
 {
 }
 }
@@ -831,7 +831,7 @@ using System;
 [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
 internal class CppInlineNamespaceAttribute: Attribute
 {
-public CppInlineNamespaceAttribute(string A_0): base()
+public CppInlineNamespaceAttribute(string name): base()
 {
 }
 }
