@@ -59,9 +59,6 @@ namespace VersionCheck
             commandFromQueue = false;
             DateTime now = DateTime.Now;
 
-            DateTime dt2 = DateTime.Now;
-            TimeSpan ts2 = new TimeSpan();
-
             ExtractCommandLineArgs(args);
             if (!string.IsNullOrEmpty(serverIP) && serverPort != 0)
             {
@@ -239,19 +236,17 @@ namespace VersionCheck
                         }
                     }
 
-                    dt2 = DateTime.Now;
-                    ts2 = dt2.Subtract(now);
-                    if (ts2.TotalSeconds > 20)
+                    if (DateTime.Now.Subtract(now).TotalSeconds > 20)
                     {
                         quit = true;
                     }
-                    //no command in queue: wait 20 seconds for an incoming notification
+                    //no command in queue: wait 20 milliseconds for an incoming notification
                     if (notification_received == false)
                     {
                         if (commandFromQueue == false)
                         {
-                            // This blocks for up to 20 seconds, which sets the poll period between
-                            // reads.
+                            // This blocks for up to 20 milliseconds, which sets the poll period
+                            // between reads.
                             notification_received = NotifyHelperObj.WaitForMessage(20, ref receivedMsg, ref notifyData);
                         }
                     }
@@ -374,93 +369,67 @@ namespace VersionCheck
 
         private int CmdGetVersion(string data)
         {
-            CheckVersion checker;
-            checker = new CheckVersion();
-            return checker.GetVersion(swyxHelper, tcpHelper);
+            return new CheckVersion().GetVersion(swyxHelper, tcpHelper);
         }
 
         private int CmdGetTrunks(string data)
         {
-            InfoCollect localInfoCollect;
-            localInfoCollect = new InfoCollect();
-            return localInfoCollect.GetTrunkList(swyxHelper, tcpHelper);
+            return new InfoCollect().GetTrunkList(swyxHelper, tcpHelper);
         }
 
         private int CmdGetPhonebook(string data)
         {
-            PhonebookCollect localPhonebookCollect;
-            localPhonebookCollect = new PhonebookCollect();
-            return localPhonebookCollect.GetPhonebookList(swyxHelper, tcpHelper);
+            return new PhonebookCollect().GetPhonebookList(swyxHelper, tcpHelper);
         }
 
         private int CmdGetGlobalConfig(string data)
         {
-            SettingsCollect localSettingsCollect;
-            localSettingsCollect = new SettingsCollect();
-            return localSettingsCollect.GetSettings(swyxHelper, tcpHelper);
+            return new SettingsCollect().GetSettings(swyxHelper, tcpHelper);
         }
 
         private int CmdGetRightList(string data)
         {
-            RightAssignment localRightAssignment;
-            localRightAssignment = new RightAssignment();
-            return localRightAssignment.GetRightList(swyxHelper, tcpHelper, data);
+            return new RightAssignment().GetRightList(swyxHelper, tcpHelper, data);
         }
 
         private int CmdAssignRight(string data)
         {
-            RightAssignment localRightAssignment;
-            localRightAssignment = new RightAssignment();
-            return localRightAssignment.AssignRight(swyxHelper, tcpHelper, data);
+            return new RightAssignment().AssignRight(swyxHelper, tcpHelper, data);
         }
 
         private int CmdAssignDurchwahl(string data)
         {
-            DurchwahlAssignment localRightAssignment;
-            localRightAssignment = new DurchwahlAssignment();
-            return localRightAssignment.AssignDurchwahl(swyxHelper, tcpHelper, data);
+            return new DurchwahlAssignment().AssignDurchwahl(swyxHelper, tcpHelper, data);
         }
 
         private int CmdGetUserData(string data)
         {
-            PhonebookCollect phonebookCollect;
-            phonebookCollect = new PhonebookCollect();
-            return phonebookCollect.GetUserData(swyxHelper, tcpHelper, data);
+            return new PhonebookCollect().GetUserData(swyxHelper, tcpHelper, data);
         }
 
         private int CmdSetUserRUL(string data)
         {
-            PhonebookCollect phonebookCollect;
-            phonebookCollect = new PhonebookCollect();
-            return phonebookCollect.SetUserRUL(swyxHelper, tcpHelper, data);
+            return new PhonebookCollect().SetUserRUL(swyxHelper, tcpHelper, data);
         }
 
         private int CmdAuthenticateUser(string data)
         {
-            UserAuthentication userAuth;
-            userAuth = new UserAuthentication();
-            return userAuth.AuthenticateUser(swyxHelper, tcpHelper, data);
+            return new UserAuthentication().AuthenticateUser(swyxHelper, tcpHelper, data);
         }
 
         private int CmdAddUserToGroup(string data)
         {
-            GroupManager groupManager;
-            groupManager = new GroupManager();
-            return groupManager.AddUserToGroup(swyxHelper, tcpHelper, data);
+            return new GroupManager().AddUserToGroup(swyxHelper, tcpHelper, data);
         }
 
         private int CmdDelUserFromGroup(string data)
         {
-            GroupManager groupManager;
-            groupManager = new GroupManager();
-            return groupManager.DelUserFromGroup(swyxHelper, tcpHelper, data);
+            return new GroupManager().DelUserFromGroup(swyxHelper, tcpHelper, data);
         }
 
         private int CmdTestEventMonitor(string data)
         {
-            EventMonitor localEventMonitor;
-            localEventMonitor = new EventMonitor();
-            return localEventMonitor.TestEventMonitor(swyxHelper, tcpHelper, data);
+            return new EventMonitor().TestEventMonitor(swyxHelper, tcpHelper, data);
         }
 
         /// <summary>
@@ -491,9 +460,7 @@ namespace VersionCheck
 
         private int CmdMonitorEvent(string data)
         {
-            EventMonitor localEventMonitor;
-            localEventMonitor = new EventMonitor();
-            return localEventMonitor.GetLineStateFromSwyx(swyxHelper, tcpHelper, data);
+            return new EventMonitor().GetLineStateFromSwyx(swyxHelper, tcpHelper, data);
         }
 
 
