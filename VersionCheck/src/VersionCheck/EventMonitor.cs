@@ -342,7 +342,7 @@ namespace VersionCheck
                 // Param carries the index of the name key whose state changed.
                 case ClientSdkEvents.CLMgrMessage.CLMgrNameKeyStateChangedMessage:
                     int num_index;
-                    num_index = (int)e.Param;
+                    num_index = e.Param;
                     ExecuteLineState(num_index);
                     int msg;
                     msg = (int)e.Msg;
@@ -351,7 +351,7 @@ namespace VersionCheck
                 default:
                     int param;
                     int message;
-                    param = (int)e.Param;
+                    param = e.Param;
                     message = (int)e.Msg;
                     Console.WriteLine("Unknown Event: {0}, Msg: {1}, Param: {2}", "CLMgrLineStateChangedMessageEx", message.ToString(), param.ToString());
                     break;
@@ -363,13 +363,13 @@ namespace VersionCheck
         /// "Username=". A password that contains "$Extensions=" would therefore be cut short. The
         /// length added to each position is the length of its marker (12, 10 and 9).
         /// </summary>
-        private bool ExtractStartMonitorData(string data, ref string register_username, ref string register_pwd, ref string[] array_extensions)
+        private bool ExtractStartMonitorData(string data, ref string logon_username, ref string register_pwd, ref string[] array_extensions)
         {
             int position;
             string str_block;
             bool successful;
 
-            register_username = string.Empty;
+            logon_username = string.Empty;
             register_pwd = string.Empty;
 
             position = data.IndexOf("$Extensions=");
@@ -389,7 +389,7 @@ namespace VersionCheck
                     position = str_block.IndexOf("Username=");
                     if (position != -1)
                     {
-                        register_username = str_block.Substring(position + 9);
+                        logon_username = str_block.Substring(position + 9);
                         str_block = str_block.Substring(0, position);
                     }
                 }
@@ -397,7 +397,7 @@ namespace VersionCheck
             }
             // Success depends only on a non-empty user name. If "$Extensions=" is missing,
             // array_extensions stays as the caller passed it, null in StartEventMonitor.
-            successful = (!string.IsNullOrEmpty(register_username)) ? true : false;
+            successful = !string.IsNullOrEmpty(logon_username);
 
             return successful;
         }

@@ -57,9 +57,7 @@ namespace VersionCheck
                 if (index >= 0)
                 {
                     msg = cmd.Substring(index + 1);
-                    string tmp = cmd.Substring(0, index);
-                    cmd = tmp;
-                    cmd = tmp.Trim();
+                    cmd = cmd.Substring(0, index).Trim();
                     msg = msg.Trim();
                 }
             }

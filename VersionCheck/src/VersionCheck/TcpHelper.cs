@@ -235,25 +235,22 @@ namespace VersionCheck
                 // and receivedData unchanged.
                 while (networkStream.DataAvailable && lenInBytes >= 0)
                 {
-                    byte[] buffer = readBuffer;
                     // Read returns 0 at end of stream, which keeps lenInBytes >= 0, so the loop
                     // stops only because DataAvailable turns false.
-                    lenInBytes = networkStream.Read(buffer, 0, buffer.Length);
+                    lenInBytes = networkStream.Read(readBuffer, 0, readBuffer.Length);
                     if (lenInBytes >= 0)
                     {
                         // Bytes are decoded chunk by chunk and appended, so one line may be spread
                         // over several ReadData calls.
-                        string response = enc.GetString(readBuffer, 0, lenInBytes);
-                        receivedData += response;
+                        receivedData += enc.GetString(readBuffer, 0, lenInBytes);
                     }
                 }
                 rc = 0;
             }
             catch (Exception ex)
             {
-                string errorMessage = ex.Message;
-                errorText = errorMessage;
-                System.Console.WriteLine("Exception {0}", errorMessage);
+                errorText = ex.Message;
+                System.Console.WriteLine("Exception {0}", errorText);
             }
             return rc;
         }
@@ -280,18 +277,14 @@ namespace VersionCheck
                 cmd = receivedData.Substring(0, index + 1);
                 receivedData = receivedData.Substring(index + 1);
 
-                string tmp1 = cmd.Trim();
-                cmd = tmp1;
+                cmd = cmd.Trim();
                 // "CMD: x \r\n" gives cmd "CMD" and data "x". A bare "\r\n" returns true with both
                 // empty.
-                index = tmp1.IndexOf(':');
-                string tmp;
+                index = cmd.IndexOf(':');
                 if (index >= 0)
                 {
                     data = cmd.Substring(index + 1);
-                    tmp = cmd.Substring(0, index);
-                    cmd = tmp;
-                    cmd = tmp.Trim();
+                    cmd = cmd.Substring(0, index).Trim();
                     data = data.Trim();
                     retValue = true;
                 }
